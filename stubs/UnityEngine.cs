@@ -45,9 +45,9 @@ public class Component : Object
     public GameObject gameObject;
     public Transform transform => gameObject.transform;
     public T GetComponent<T>() => gameObject.components.OfType<T>().FirstOrDefault();
-    // Depth-first: this object, then each child's subtree, in the order they were made.
-    public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.components.OfType<T>()
-        .Concat(GameObject.all.Where(g => g.transform.parent == transform).SelectMany(g => g.transform.GetComponentsInChildren<T>(true))).ToArray();
+    // Depth-first: this object, then each child's subtree in turn.
+    public T[] GetComponentsInChildren<T>(bool includeInactive) =>
+        gameObject.components.OfType<T>().Concat(transform.children.SelectMany(c => c.GetComponentsInChildren<T>(true))).ToArray();
     // How a host runs a frame.
     public void SendMessage(string methodName) => gameObject.components.ToList().ForEach(c => c.Call(methodName));
     // As the engine does, private or not.
@@ -56,11 +56,17 @@ public class Component : Object
 
 public class Transform : Component
 {
-    public Transform parent;
+    internal readonly List<Transform> children = new();
+    public Transform parent { get; private set; }
     public Transform root => parent ? parent.root : this;
     public Vector3 localPosition, localScale = Vector3.one;
     public Quaternion localRotation;
-    public void SetParent(Transform p) => parent = p;
+    public void SetParent(Transform p)
+    {
+        parent?.children.Remove(this);
+        parent = p;
+        p?.children.Add(this);
+    }
 }
 
 public class MonoBehaviour : Component

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// One class, so the tests run one at a time: Plugin keeps the model in static fields.
+// One class, so tests run one at a time: Plugin's model is static.
 public class PluginTests
 {
     readonly StringWriter log = new();
