@@ -137,7 +137,7 @@ public class Plugin : BaseUnityPlugin
         const string prefabName = "Linguini";
 
         // 1 — Download raw prefab bundle
-        UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle(bundleUrl);
+        using UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle(bundleUrl);
         yield return request.SendWebRequest();
 
         if (request.result != UnityWebRequest.Result.Success)

@@ -5,7 +5,7 @@ using System.Net.Http;
 
 namespace UnityEngine.Networking;
 
-public class UnityWebRequest
+public class UnityWebRequest : IDisposable
 {
     public enum Result { Success, ConnectionError }
     public string url, error;
@@ -16,7 +16,7 @@ public class UnityWebRequest
     {
         try
         {
-            // UNITY_WEB_HOST, when set, takes the place of the URL's scheme and host.
+            // UNITY_WEB_HOST, if set, replaces the URL's scheme and host.
             string host = Environment.GetEnvironmentVariable("UNITY_WEB_HOST");
             Uri uri = new(host == null ? url : host + new Uri(url).PathAndQuery);
             data = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : new HttpClient().GetByteArrayAsync(uri).Result;
@@ -28,6 +28,8 @@ public class UnityWebRequest
         }
         return this;
     }
+
+    public void Dispose() => data = null;
 }
 
 public static class UnityWebRequestAssetBundle { public static UnityWebRequest GetAssetBundle(string uri) => new() { url = uri }; }

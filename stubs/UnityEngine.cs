@@ -11,7 +11,7 @@ namespace UnityEngine;
 public class Object
 {
     public string name;
-    // Nothing is destroyed, so "if (obj)" is just not null.
+    // Nothing is destroyed, so "if (obj)" means not null.
     public static implicit operator bool(Object o) => o is not null;
     public static T[] FindObjectsOfType<T>() where T : Object => GameObject.all.SelectMany(g => g.components).OfType<T>().ToArray();
 }
@@ -119,8 +119,8 @@ public class AssetBundleRequest { public Object asset; }
 
 public class AssetBundle : Dictionary<string, GameObject>
 {
-    // Text, one asset a line: <name> <colour property> <r> <g> <b>, each a prefab with a mesh of
-    // that name and a material of that colour; null when no line is one.
+    // Text, one asset a line: <name> <property> <r> <g> <b>, each a prefab with a mesh of
+    // that name and a material of that colour; null if no line is one.
     internal static AssetBundle LoadFromMemory(byte[] data)
     {
         AssetBundle bundle = new();
